@@ -1,0 +1,6 @@
+namespace local_api.Models.Dto;
+
+public class CsvReportResult
+{
+    public byte[] xslxBytes { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace local_api.Models.Dto;
+
+public class DeleteUsersRequest
+{
+    public List<string> UserIds { get; set; }
+}
