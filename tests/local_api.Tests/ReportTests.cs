@@ -97,8 +97,8 @@ public class ReportTests(AppFixture app)
 
         var days = Today.Day;
         var accepted = 1 + Earlier;
-        Assert.Equal([1 + accepted + Math.Max(0, 2 * days - 1 - accepted), 1, accepted,
-            Math.Max(0, 2 * days - 1 - accepted), days], Numbers(alpha[1], 4, 8));
+        var missing = Math.Max(0, 2 * days - 1 - accepted);
+        Assert.Equal([1 + accepted + missing, 1, accepted, missing, days], Numbers(alpha[1], 4, 8));
         Assert.Equal([2 * days, 0, 1, 2 * days - 1, days], Numbers(beta[1], 4, 8));
     }
 
