@@ -208,6 +208,7 @@ public class UpdateAutomaticService : IHostedService, IDisposable
                 }
             }
         }
+        fileStream.Close();
 
         // Проверяем целостность
         {
