@@ -9,7 +9,8 @@ namespace local_api.Tests;
 
 /// <summary>
 /// The program as Program.cs joins it, started once for the whole run on 127.0.0.1 (ServiceActivator
-/// is static). Its home folder, where the Telegram queue file lives, is a temp folder.
+/// is static). Its home folder, where the Telegram queue file lives, is a temp folder, and the
+/// login accounts are seeded with passwords of its own settings.
 /// </summary>
 public class AppFixture : IDisposable
 {
@@ -17,9 +18,13 @@ public class AppFixture : IDisposable
     public Uri BaseAddress { get; }
     public string Home { get; } = Directory.CreateTempSubdirectory("local_api_home").FullName;
 
+    public static string Password(string account) => $"Test_{account}_Pass1!";
+
     public AppFixture()
     {
         Environment.SetEnvironmentVariable("HOME", Home);
+        foreach (var account in new[] { "Admin", "Operator" })
+            Environment.SetEnvironmentVariable($"SeedUserPasswords__{account}", Password(account));
         Factory.UseKestrel(options => options.Listen(IPAddress.Loopback, 0));
         Factory.StartServer();
         BaseAddress = new Uri(Factory.Services.GetRequiredService<IServer>()

@@ -28,6 +28,7 @@ public class StartTests(AppFixture app)
             var user = await users.FindByNameAsync(name);
             Assert.NotNull(user);
             Assert.Equal([name], await users.GetRolesAsync(user));
+            Assert.True(await users.CheckPasswordAsync(user, AppFixture.Password(name)));
         }
     }
 }

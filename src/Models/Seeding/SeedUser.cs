@@ -2,6 +2,7 @@ using local_api.Data.Database;
 using local_api.Service;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using ILogger = Microsoft.Extensions.Logging.ILogger;
@@ -17,6 +18,7 @@ public class SeedUser
         var userContext = serviceScope.ServiceProvider.GetService<AuthDbContext>();
         var userManager = serviceScope.ServiceProvider.GetService<UserManager<IdentityUser>>();
         var roleManager = serviceScope.ServiceProvider.GetService<RoleManager<IdentityRole>>();
+        var passwords = serviceScope.ServiceProvider.GetRequiredService<IConfiguration>().GetSection("SeedUserPasswords");
 
         await userContext!.Database.EnsureCreatedAsync();
 
@@ -32,8 +34,8 @@ public class SeedUser
 
         if (!userContext.Users.Any())
         {
-            await userManager!.CreateAsync(new IdentityUser { Email = "admin@admin.example", UserName = "Admin" }, "CHANGE_ME_Admin1!");
-            await userManager!.CreateAsync(new IdentityUser { Email = "operator@operator.example", UserName = "Operator" }, "CHANGE_ME_Operator1!");
+            await userManager!.CreateAsync(new IdentityUser { Email = "admin@admin.example", UserName = "Admin" }, passwords["Admin"]!);
+            await userManager!.CreateAsync(new IdentityUser { Email = "operator@operator.example", UserName = "Operator" }, passwords["Operator"]!);
 
             var user = await userManager.FindByEmailAsync("admin@admin.example");
             await userManager.AddToRoleAsync(user!, "Admin");
