@@ -18,7 +18,7 @@ namespace local_api.Data
                 Recognized = userRecognize,
                 Name = userName,
                 Image = picUrl,
-                Temperature = (double)temperature,
+                Temperature = temperature ?? 0,
             };
             await signal.Clients.All.StartLoop(faceModel);
         }

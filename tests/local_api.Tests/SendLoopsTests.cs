@@ -66,11 +66,14 @@ public class SendLoopsTests(AppFixture app) : IAsyncLifetime
     }
 
     [Fact]
-    public async Task StartLoop_marks_an_unknown_face_and_drops_the_temperature_when_it_is_off()
+    public async Task StartLoop_marks_an_unknown_face_and_sends_no_temperature_when_it_is_off_or_not_measured()
     {
         var face = await Start(new Settings { EnableTemperature = false }, string.Empty, 36.6);
         Assert.False(face.Recognized);
         Assert.Equal(0, face.Temperature);
+
+        var unmeasured = await Start(new Settings { EnableTemperature = true }, "user-1", null);
+        Assert.Equal(0, unmeasured.Temperature);
     }
 
     [Fact]
