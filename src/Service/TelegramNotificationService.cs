@@ -19,6 +19,7 @@ namespace local_api.Service
         private readonly HttpService _httpService;
         private bool _isInternetAvailable;
         private readonly ILogger<TelegramNotificationService> _logger;
+        private readonly object _saveLock = new();
         private static readonly string QueueFilePath =
             Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "records", "queue.json");
 
@@ -47,12 +48,12 @@ namespace local_api.Service
                 var response = await _httpService.PostAsync(_settings.TelegramAddress + "/api/Alco/ProceedNotification", eventDto);
                 if (response == null || !response.IsSuccessStatusCode)
                 {
-                    EnqueueAndSave(_notificationQueue, eventDto);
+                    await EnqueueAndSave(_notificationQueue, eventDto);
                 }
             }
             catch
             {
-                EnqueueAndSave(_notificationQueue, eventDto);
+                await EnqueueAndSave(_notificationQueue, eventDto);
             }
         }
 
@@ -65,12 +66,12 @@ namespace local_api.Service
                 var response = await _httpService.PostAsync(_settings.TelegramAddress + "/api/Alco/SendVideo", videoDto, videoDto.FilePath);
                 if (response == null || !response.IsSuccessStatusCode)
                 {
-                    EnqueueAndSave(_videoQueue, videoDto);
+                    await EnqueueAndSave(_videoQueue, videoDto);
                 }
             }
             catch
             {
-                EnqueueAndSave(_videoQueue, videoDto);
+                await EnqueueAndSave(_videoQueue, videoDto);
             }
         }
 
@@ -93,10 +94,11 @@ namespace local_api.Service
 
         private async Task ProcessPendingMessages()
         {
-            // An item that fails is put back at the tail of the same queue being drained, so a
-            // queue that keeps failing keeps this loop going; each failure also pauses 10 seconds
-            // inside EnqueueAndSave.
-            while (_notificationQueue.TryDequeue(out var notification))
+            // Each queue is drained only of the items it held when its turn came: an item that
+            // fails is put back at the tail and waits for the next pass; each failure also pauses
+            // 10 seconds inside EnqueueAndSave.
+            var pending = _notificationQueue.Count;
+            while (pending-- > 0 && _notificationQueue.TryDequeue(out var notification))
             {
                 try
                 {
@@ -104,13 +106,13 @@ namespace local_api.Service
                     if (response == null || !response.IsSuccessStatusCode)
                     {
                         _logger.LogWarning("Не удалось отправить уведомление, возвращаем в очередь.");
-                        EnqueueAndSave(_notificationQueue, notification);
+                        await EnqueueAndSave(_notificationQueue, notification);
                     }
                 }
                 catch (Exception ex)
                 {
                     _logger.LogError("Ошибка при отправке уведомления: " + ex.Message);
-                    EnqueueAndSave(_notificationQueue, notification);
+                    await EnqueueAndSave(_notificationQueue, notification);
                 }
                 finally
                 {
@@ -119,7 +121,8 @@ namespace local_api.Service
                     SaveQueues();
                 }
             }
-            while (_videoQueue.TryDequeue(out var video))
+            pending = _videoQueue.Count;
+            while (pending-- > 0 && _videoQueue.TryDequeue(out var video))
             {
                 try
                 {
@@ -134,13 +137,13 @@ namespace local_api.Service
                             break;
                         }
                         _logger.LogWarning("Не удалось отправить видео, возвращаем в очередь.");
-                        EnqueueAndSave(_videoQueue, video);
+                        await EnqueueAndSave(_videoQueue, video);
                     }
                 }
                 catch (Exception ex)
                 {
                     _logger.LogError("Ошибка при отправке видео: " + ex.Message);
-                    EnqueueAndSave(_videoQueue, video);
+                    await EnqueueAndSave(_videoQueue, video);
                 }
                 finally
                 {
@@ -149,7 +152,8 @@ namespace local_api.Service
                 
             }
             // Confirmations are drained last, after notifications and videos.
-            while (_confirmationQueue.TryDequeue(out var confirmation))
+            pending = _confirmationQueue.Count;
+            while (pending-- > 0 && _confirmationQueue.TryDequeue(out var confirmation))
             {
                 try
                 {
@@ -157,13 +161,13 @@ namespace local_api.Service
                     if (response == null || !response.IsSuccessStatusCode)
                     {
                         _logger.LogWarning("Не удалось подтвердить уведомление, возвращаем в очередь.");
-                        EnqueueAndSave(_confirmationQueue, confirmation);
+                        await EnqueueAndSave(_confirmationQueue, confirmation);
                     }
                 }
                 catch (Exception ex)
                 {
                     _logger.LogError("Ошибка при подтверждении уведомления: " + ex.Message);
-                    EnqueueAndSave(_confirmationQueue, confirmation);
+                    await EnqueueAndSave(_confirmationQueue, confirmation);
                 }
                 finally
                 {
@@ -172,41 +176,45 @@ namespace local_api.Service
             }
         }
         /// <summary>
-        /// Adds the item, persists all queues, then blocks the calling thread for 10 seconds; this
+        /// Adds the item, persists all queues, then waits 10 seconds without holding a thread; this
         /// delay runs on every failed send, including direct calls to SendNotification and
         /// SendVideo.
         /// </summary>
-        private void EnqueueAndSave<T>(ConcurrentQueue<T> queue, T item)
+        private async Task EnqueueAndSave<T>(ConcurrentQueue<T> queue, T item)
         {
             queue.Enqueue(item);
             SaveQueues();
-            Thread.Sleep(10000);
+            await Task.Delay(10000);
         }
         private void SaveQueues()
         {
-            try
+            // One save at a time, as the request threads and the retry loop both save.
+            lock (_saveLock)
             {
-                // An anonymous object whose property names match QueueData, so LoadQueues can read
-                // the file back.
-                var data = new
+                try
                 {
-                    Notifications = _notificationQueue.ToList(),
-                    Confirmations = _confirmationQueue.ToList(),
-                    Videos = _videoQueue.ToList()
-                };
+                    // An anonymous object whose property names match QueueData, so LoadQueues can
+                    // read the file back.
+                    var data = new
+                    {
+                        Notifications = _notificationQueue.ToList(),
+                        Confirmations = _confirmationQueue.ToList(),
+                        Videos = _videoQueue.ToList()
+                    };
 
-                string json = JsonSerializer.Serialize(data, new JsonSerializerOptions { WriteIndented = true });
-                // Overwrites the whole file each time; it holds only what is queued at that
-                // moment.
-                File.WriteAllText(QueueFilePath, json);
+                    string json = JsonSerializer.Serialize(data, new JsonSerializerOptions { WriteIndented = true });
+                    // Overwrites the whole file each time; it holds only what is queued at that
+                    // moment.
+                    File.WriteAllText(QueueFilePath, json);
 
-                _logger.LogInformation("Очереди успешно сохранены.");
-            }
-            catch (Exception ex)
-            {
-                // Save errors are only logged, so a failed write leaves the previous file contents
-                // in place.
-                _logger.LogError("Ошибка при сохранении очередей: {Message}", ex.Message);
+                    _logger.LogInformation("Очереди успешно сохранены.");
+                }
+                catch (Exception ex)
+                {
+                    // Save errors are only logged, so a failed write leaves the previous file
+                    // contents in place.
+                    _logger.LogError("Ошибка при сохранении очередей: {Message}", ex.Message);
+                }
             }
         }
 

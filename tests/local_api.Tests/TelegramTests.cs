@@ -99,6 +99,19 @@ public class TelegramTests(AppFixture app) : IDisposable
         Assert.DoesNotContain("\"InnerId\": 202", QueueFile());
     }
 
+    [Fact]
+    public async Task A_failed_send_waits_without_holding_the_calling_thread()
+    {
+        // The settings row's TelegramAddress as the start seeds it: empty, so the post fails at
+        // once.
+        await app.UseDb(db => db.AppSettings.ExecuteUpdateAsync(s => s.SetProperty(x => x.TelegramAddress, "")));
+
+        var sending = Telegram.SendNotification(Notification(303));
+        Assert.False(sending.IsCompleted);
+        await sending;
+        Assert.Contains("\"InnerId\": 303", QueueFile());
+    }
+
     public void Dispose()
     {
         _server?.Dispose();
