@@ -23,4 +23,6 @@ trap 'as_postgres pg_ctl -D "$tmp/data" -m fast stop >/dev/null; rm -rf "$tmp"' 
 
 export ConnectionStrings__DefaultConnection="Host=127.0.0.1;Port=$port;Database=local_api;Username=postgres"
 export ConnectionStrings__AuthConnection="Host=127.0.0.1;Port=$port;Database=local_api_auth;Username=postgres"
-dotnet test tests/local_api.Tests "$@"
+# The checkpoint's clock is not UTC: the tests run at UTC+3, so that the reports' local dates and
+# times differ from the stored UTC ones.
+TZ=Europe/Moscow dotnet test tests/local_api.Tests "$@"

@@ -55,7 +55,7 @@ public class ReportService : IReportService
             return Array.Empty<byte>();
         }
 
-        var workbook = new XLWorkbook();
+        using var workbook = new XLWorkbook();
 
         // Sheet order in the file follows the order of these AddWorksheet calls.
         var mainSheet = workbook.AddWorksheet("Короткая выжимка");
@@ -282,8 +282,8 @@ public class ReportService : IReportService
             worksheet.Cell(row, 2).Value = item.Name;
             worksheet.Cell(row, 3).Value = item.Role;
             worksheet.Cell(row, 4).Value = Math.Round(item.Alcohol, 2);
-            worksheet.Cell(row, 5).Value = item.DateTime.Date.ToString("dd-MM-yyyy", System.Globalization.CultureInfo.InvariantCulture);
-            worksheet.Cell(row, 6).Value = item.DateTime.ToString("HH:mm");
+            worksheet.Cell(row, 5).Value = item.DateTime.ToLocalTime().Date.ToString("dd-MM-yyyy", System.Globalization.CultureInfo.InvariantCulture);
+            worksheet.Cell(row, 6).Value = item.DateTime.ToLocalTime().ToString("HH:mm");
 
             // Rows are highlighted using the same two-decimal rounding that is displayed, so a
             // reading that rounds to 0.00 is not marked. All six data columns are filled red.
@@ -305,9 +305,9 @@ public class ReportService : IReportService
         // expected count below is twice the number of days in the month.
         var start = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
         var end = start.AddMonths(1);
-        // Each employee's checks are counted per calendar day and status, with at most 2 per day
-        // counted. The monthly total therefore cannot exceed two per day; three clean checks on
-        // one day count as 2.
+        // Each employee's checks are counted per local calendar day, the first 2 of each day, and
+        // then per status. The monthly total therefore cannot exceed two per day; three clean
+        // checks on one day count as 2.
         var historyEvents = (await dbContext.HistoryEvents
                 .Include(x => x.User)
                 .Where(x => x.DateTime >= start.ToUniversalTime() && x.DateTime <= end.ToUniversalTime() &&
@@ -315,18 +315,13 @@ public class ReportService : IReportService
                             x.User.Name != "Градиент Тест Тест" && x.User.Name != "Градиент Тест2 Тест2" &&
                             (x.Status == EventStatus.accepted || x.Status == EventStatus.declined || x.Status ==
                                 EventStatus.error))
-                .GroupBy(x => new { x.User.Name, x.User.Role, x.DateTime.Date, x.Status })
-                .Select(x => new
-                {
-                    x.Key.Name,
-                    x.Key.Role,
-                    x.Key.Date,
-                    x.Key.Status,
-                    Count = (int)Math.Min(x.Count(), 2)
-                })
-                .GroupBy(x => new { x.Name, x.Role, x.Status })
-                .Select(x => new { x.Key.Name, x.Key.Role, x.Key.Status, TotalCapped = x.Sum(x => x.Count) })
+                .OrderBy(x => x.DateTime)
+                .Select(x => new { x.User.Name, x.User.Role, x.DateTime, x.Status })
                 .ToListAsync())
+            .GroupBy(x => new { x.Name, x.Role, x.DateTime.ToLocalTime().Date })
+            .SelectMany(x => x.Take(2))
+            .GroupBy(x => new { x.Name, x.Role, x.Status })
+            .Select(x => new { x.Key.Name, x.Key.Role, x.Key.Status, TotalCapped = x.Count() })
             .OrderBy(x => x.Name).ThenBy(x => x.Role).ThenBy(x => x.Status)
             .ThenBy(x => x.Status switch
             {
@@ -349,7 +344,7 @@ public class ReportService : IReportService
         worksheet.Cell(1, 1).Value = DateTime.Now.ToString("MMMM", System.Globalization.CultureInfo.InvariantCulture);
         worksheet.Cell(1, 2).Value = $"Количество тестирований {(end - start).Days * 2}";
 
-        int row = 1;
+        int row = 2;
         var column = 1;
 
         foreach (var text in headers)
@@ -379,8 +374,9 @@ public class ReportService : IReportService
 
                 row++;
                 column = 1;
-                // Row 1 holds the headers, so row - 1 gives a running number starting at 1.
-                worksheet.Cell(row, column++).Value = row - 1;
+                // Row 1 holds the title and row 2 the headers, so row - 2 gives a running number
+                // starting at 1.
+                worksheet.Cell(row, column++).Value = row - 2;
                 worksheet.Cell(row, column++).Value = item.Name;
                 worksheet.Cell(row, column++).Value = item.Role;
                 worksheet.Cell(row, column++).Value = 0;

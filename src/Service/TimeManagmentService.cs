@@ -107,8 +107,10 @@ namespace local_api.Service
             }
 
             using var ms = new MemoryStream();
-            // If no day had any events, the workbook has no sheets, and ClosedXML refuses to save
-            // an empty workbook.
+            // If no day had any events, the workbook gets one empty sheet, as ClosedXML refuses to
+            // save a workbook without sheets.
+            if (!workbook.Worksheets.Any())
+                workbook.Worksheets.Add("No events");
             workbook.SaveAs(ms);
             ms.Position = 0;
 

@@ -19,6 +19,7 @@ public class ReportTests(AppFixture app)
     private static readonly DateTime Today = DateTime.Today;
     private static readonly User Alpha = NewUser($"Альфа {Suffix}", "БОЦМАН");
     private static readonly User Beta = NewUser($"Бета {Suffix}", "МАТРОС");
+    private static readonly User Gamma = NewUser($"Гамма {Suffix}", "МАТРОС");
     private static readonly User Removed = NewUser($"Уволен {Suffix}", "БОЦМАН", UserStatus.Removed);
     private static readonly User LeftOut = NewUser(LeftOutName, "БОЦМАН");
 
@@ -44,10 +45,14 @@ public class ReportTests(AppFixture app)
         await app.UseDb(async db =>
         {
             db.HistoryEvents.AddRange(
-                Event(Alpha, Today.AddHours(8), EventStatus.accepted),
+                Event(Alpha, Today.AddHours(1), EventStatus.accepted),
                 Event(Alpha, Today.AddHours(9), EventStatus.declined, 0.3),
                 Event(Beta, Today.AddHours(10), EventStatus.accepted),
                 Event(Beta, Today.AddHours(11), EventStatus.error),
+                Event(Gamma, Today.AddHours(8), EventStatus.accepted),
+                Event(Gamma, Today.AddHours(9), EventStatus.declined, 0.2),
+                Event(Gamma, Today.AddHours(10), EventStatus.accepted),
+                Event(Gamma, Today.AddHours(11), EventStatus.declined, 0.2),
                 Event(Removed, Today.AddHours(8), EventStatus.accepted),
                 Event(LeftOut, Today.AddHours(8), EventStatus.accepted));
             var first = new DateTime(Today.Year, Today.Month, 1);
@@ -112,11 +117,13 @@ public class ReportTests(AppFixture app)
         Assert.Equal(2, alpha.Count);
         Assert.Equal(2, RowsOf(day, Beta).Count);
 
+        // Date and time as the checkpoint's clock reads them (scripts/test.sh runs the tests at
+        // UTC+3, where the check at 01:00 is on the day before in UTC).
+        var date = Today.ToString("dd-MM-yyyy");
+        Assert.Equal([date, "01:00"], new[] { 5, 6 }.Select(c => alpha[0].Cell(c).GetString()));
         var positive = alpha[1];
-        var time = Today.AddHours(9).ToUniversalTime();
         Assert.Equal(0.3, positive.Cell(4).GetValue<double>());
-        Assert.Equal(["БОЦМАН", time.ToString("dd-MM-yyyy"), time.ToString("HH:mm")],
-            new[] { 3, 5, 6 }.Select(c => positive.Cell(c).GetString()));
+        Assert.Equal(["БОЦМАН", date, "09:00"], new[] { 3, 5, 6 }.Select(c => positive.Cell(c).GetString()));
         Assert.All(Enumerable.Range(1, 6), c => Assert.Equal(XLColor.Red, positive.Cell(c).Style.Fill.BackgroundColor));
         Assert.NotEqual(XLColor.Red, alpha[0].Cell(2).Style.Fill.BackgroundColor);
 
@@ -133,11 +140,13 @@ public class ReportTests(AppFixture app)
         AssertLeftOut(accounting);
         var expected = 2 * DateTime.DaysInMonth(Today.Year, Today.Month);
 
-        // Clean, positive, without result: three clean checks on one day count as two, and where
-        // a user has no errors the missing column is what the month expects less the checks made.
+        // Clean, positive, without result: of a day's checks the first two count, whatever their
+        // results, and where a user has no errors the missing column is what the month expects
+        // less the checks made.
         var clean = 1 + Math.Min(Earlier, 2);
         Assert.Equal([clean, 1, expected - clean - 1], Numbers(RowsOf(accounting, Alpha).Single(), 4, 6));
         Assert.Equal([1, 0, 1], Numbers(RowsOf(accounting, Beta).Single(), 4, 6));
+        Assert.Equal([1, 1, expected - 2], Numbers(RowsOf(accounting, Gamma).Single(), 4, 6));
     }
 
     [Fact]
@@ -171,5 +180,11 @@ public class ReportTests(AppFixture app)
         Assert.Equal("08:30:00", Worked(1, worker));
         Assert.Equal("01:15:00", Worked(1, other));
         Assert.Equal("00:30:00", Worked(2, worker));
+
+        // A period without events still gives a workbook.
+        result = (FileContentResult)await TimeManagmentService.CalculateTimeWorkedAsyncPeriod(
+            new DateTime(2019, 3, 1), new DateTime(2019, 3, 5));
+        using var empty = new XLWorkbook(new MemoryStream(result.FileContents));
+        Assert.Empty(empty.Worksheets.Single().CellsUsed());
     }
 }
