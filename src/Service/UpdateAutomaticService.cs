@@ -62,7 +62,7 @@ public class UpdateAutomaticService : IHostedService, IDisposable
                         CreateNoWindow = true
                     };
 
-                    var proc = new System.Diagnostics.Process { StartInfo = psinfo };
+                    using var proc = new System.Diagnostics.Process { StartInfo = psinfo };
 
                     proc.OutputDataReceived += (s, e) => { if (e.Data != null) Log.Information(e.Data); };
                     proc.ErrorDataReceived += (s, e) => { if (e.Data != null) Log.Error(e.Data); };
@@ -77,15 +77,16 @@ public class UpdateAutomaticService : IHostedService, IDisposable
                 Log.Information("Next update in 1 day");
                 await Task.Delay(delay, token);
             }
-            catch (TaskCanceledException)
+            catch (TaskCanceledException) when (token.IsCancellationRequested)
             {
                 Log.Information("Update cancelled.");
                 break;
             }
             catch (Exception ex)
             {
+                // A failed run is tried again at the next daily check.
                 Log.Error(ex, "Error in update");
-                break;
+                await Task.Delay(TimeSpan.FromDays(1), token);
             }
         }
     }
@@ -137,7 +138,9 @@ public class UpdateAutomaticService : IHostedService, IDisposable
         if (headResponse == null || !headResponse.IsSuccessStatusCode)
             throw new Exception("Failed to get initial file range");
 
-        var totalSize = headResponse.Content.Headers.ContentLength ?? throw new Exception("Unable to determine file size");
+        // A ranged answer gives the whole file's size in Content-Range; its Content-Length is the part's.
+        var totalSize = headResponse.Content.Headers.ContentRange?.Length ??
+                        headResponse.Content.Headers.ContentLength ?? throw new Exception("Unable to determine file size");
 
         // Проверка существования финального файла
         if (File.Exists(destinationFile))
@@ -220,6 +223,9 @@ public class UpdateAutomaticService : IHostedService, IDisposable
             {
                 Log.Error("DownloadNewBuild: Ошибка проверки контрольной суммы. Локальная: {Local}, Серверная: {Server}",
                     downloadedHash, serverHash);
+                // The next run starts the download afresh instead of resuming this file.
+                verifyStream.Close();
+                File.Delete(tempFile);
                 throw new Exception("File checksum mismatch");
             }
         }
