@@ -1,4 +1,3 @@
-using System.Net.Http.Headers;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using local_api.Data.Database;
@@ -49,12 +48,12 @@ public class UpdateAutomaticService : IHostedService, IDisposable
                 {
                     _isNewBuild = false;
 
-                    var workingDirectory = Path.Combine(Directory.GetCurrentDirectory(), "Scripts", "update.ps1");
+                    var scriptPath = Path.Combine(Directory.GetCurrentDirectory(), "Scripts", "update.ps1");
 
                     var psinfo = new System.Diagnostics.ProcessStartInfo
                     {
                         FileName = "powershell.exe",
-                        Arguments = $"-NoProfile -ExecutionPolicy Bypass -File \"{workingDirectory}\"",
+                        Arguments = $"-NoProfile -ExecutionPolicy Bypass -File \"{scriptPath}\"",
                         Verb = "runas",
                         RedirectStandardOutput = true,
                         RedirectStandardError = true,
@@ -73,9 +72,8 @@ public class UpdateAutomaticService : IHostedService, IDisposable
                     await proc.WaitForExitAsync(token);
                 }
 
-                var delay = TimeSpan.FromDays(1);
                 Log.Information("Next update in 1 day");
-                await Task.Delay(delay, token);
+                await Task.Delay(TimeSpan.FromDays(1), token);
             }
             catch (TaskCanceledException) when (token.IsCancellationRequested)
             {
@@ -108,7 +106,7 @@ public class UpdateAutomaticService : IHostedService, IDisposable
     {
         const string destinationFile = @"C:\Builds\Latest.zip";  // Финальный файл
         var fileInfo = new FileInfo(destinationFile);
-        var oldDestinationFIle = @"C:\Builds\Latest_" + fileInfo.LastWriteTime.ToString("dd_MM_yyyy_HH_mm_ss") + ".zip";
+        var oldDestinationFile = @"C:\Builds\Latest_" + fileInfo.LastWriteTime.ToString("dd_MM_yyyy_HH_mm_ss") + ".zip";
         var url = settings.SyncServerAddress + "/api/Update/GetNewBuild"; // Server endpoint
         var hashUrl = settings.SyncServerAddress + "/api/Update/GetNewBuildHash"; // Server endpoint to get file hash
 
@@ -131,9 +129,6 @@ public class UpdateAutomaticService : IHostedService, IDisposable
 
         // Делаем частичный запрос, чтобы узнать размер файла
         Log.Information("DownloadNewBuild: Получение размера файла и первого диапазона: {Url}", url);
-        var headRequest = new HttpRequestMessage(HttpMethod.Get, url);
-        headRequest.Headers.Range = new RangeHeaderValue(0, partSizeBytes - 1);
-
         var headResponse = await _httpService.GetAsync($"{url}?range=0-{partSizeBytes - 1}");
         if (headResponse == null || !headResponse.IsSuccessStatusCode)
             throw new Exception("Failed to get initial file range");
@@ -155,8 +150,8 @@ public class UpdateAutomaticService : IHostedService, IDisposable
             Log.Information("DownloadNewBuild: Проверка чексуммы файла относительно сервера: локальная - {Local} серверная - {Global}", localHash, serverHash);
             if (localHash != serverHash)
             {
-                Log.Warning("DownloadNewBuild:  {File}, чексумма не совпадает с серверной, новый путь - {new_file}", destinationFile, oldDestinationFIle);
-                File.Move(destinationFile, oldDestinationFIle);
+                Log.Warning("DownloadNewBuild:  {File}, чексумма не совпадает с серверной, новый путь - {new_file}", destinationFile, oldDestinationFile);
+                File.Move(destinationFile, oldDestinationFile);
             }
             else
             {
