@@ -61,7 +61,7 @@ public class ReportService : IReportService
         var mainSheet = workbook.AddWorksheet("Короткая выжимка");
         var daySheet = workbook.AddWorksheet("Подробный отчет за сегодня");
         var monthSheet = workbook.AddWorksheet("Подробный отчет за месяц");
-        var crewSheet = workbook.AddWorksheet("Для бухгалтерии");
+        var accountingSheet = workbook.AddWorksheet("Для бухгалтерии");
 
         var headers = new List<string>
         {
@@ -93,7 +93,7 @@ public class ReportService : IReportService
 
         await FillCellsWithEvents(daySheet, dbContext, "day", additionalHeaders);
         await FillCellsWithEvents(monthSheet, dbContext, "month", additionalHeaders);
-        await FillCellsForBuhs(crewSheet, dbContext);
+        await FillCellsForBuhs(accountingSheet, dbContext);
 
 
         // Column widths are adjusted after all rows are written so the widths fit the final
@@ -102,8 +102,8 @@ public class ReportService : IReportService
         daySheet.Columns().Style.Alignment.Horizontal = XLAlignmentHorizontalValues.Left;
         monthSheet.Columns().AdjustToContents();
         monthSheet.Columns().Style.Alignment.Horizontal = XLAlignmentHorizontalValues.Left;
-        crewSheet.Columns().AdjustToContents();
-        crewSheet.Columns().Style.Alignment.Horizontal = XLAlignmentHorizontalValues.Left;
+        accountingSheet.Columns().AdjustToContents();
+        accountingSheet.Columns().Style.Alignment.Horizontal = XLAlignmentHorizontalValues.Left;
 
 
         using var xlsxMemoryStream = new MemoryStream();
@@ -139,15 +139,13 @@ public class ReportService : IReportService
 
         // For "day" this is 1. For "month" it counts from the 1st through the end of today, so on
         // the 10th it is 10.
-        var diffDays = end - start;
-        var daysCount = diffDays.Days;
+        var daysCount = (end - start).Days;
 
         worksheet.Cell(row, 1).Value = date;
         row++;
         for (var i = 0; i < headers.Count; i++)
         {
-            var column = i + 1;
-            worksheet.Cell(row, column).Value = headers[i];
+            worksheet.Cell(row, i + 1).Value = headers[i];
         }
 
         row++;
@@ -173,22 +171,22 @@ public class ReportService : IReportService
 
         // This builds the distinct user names in the order their records first appear by Id, and
         // that order sets the row order.
-        var departments = new List<string>();
+        var userNames = new List<string>();
         foreach (var historyEvent in historyEvents)
         {
-            if (!departments.Contains(historyEvent.Name))
+            if (!userNames.Contains(historyEvent.Name))
             {
-                departments.Add(historyEvent.Name);
+                userNames.Add(historyEvent.Name);
             }
         }
 
         // These two named users never appear in the counts.
-        departments.Remove("Градиент Тест Тест");
-        departments.Remove("Градиент Тест2 Тест2");
+        userNames.Remove("Градиент Тест Тест");
+        userNames.Remove("Градиент Тест2 Тест2");
 
         var counter = 1;
 
-        foreach (var name in departments)
+        foreach (var name in userNames)
         {
             // A user's role is taken from their first record in Id order.
             var events = historyEvents.Where(x => x.Name == name).ToList();
@@ -200,23 +198,23 @@ public class ReportService : IReportService
             var accepted = statusCount.ContainsKey(EventStatus.accepted) ? statusCount[EventStatus.accepted] : 0;
             // When incomplete tests are synced, the missing count is the number of records with
             // error status.
-            var capped = statusCount.ContainsKey(EventStatus.error) ? statusCount[EventStatus.error] : 0;
+            var missing = statusCount.ContainsKey(EventStatus.error) ? statusCount[EventStatus.error] : 0;
             if (!_appSettingsOptions.ShouldSyncNonCompletedTests)
             {
                 // When incomplete tests are not synced, missing checks are derived, assuming two
                 // checks per day. For example, on the 10th the month span is 10 days, so 20 are
                 // expected; with 3 positive and 14 clean that gives 3 missing. Math.Max keeps the
                 // value at zero when more than two checks were made per day.
-                capped = Math.Max(0, 2 * daysCount - (declined + accepted));
+                missing = Math.Max(0, 2 * daysCount - (declined + accepted));
             }
 
             worksheet.Cell(row, 1).Value = counter++;
             worksheet.Cell(row, 2).Value = name;
-            worksheet.Cell(row, 3).Value = events.Where(x => x.Name == name).Select(x => x.Role).FirstOrDefault();
-            worksheet.Cell(row, 4).Value = declined + capped + accepted;
+            worksheet.Cell(row, 3).Value = events.Select(x => x.Role).FirstOrDefault();
+            worksheet.Cell(row, 4).Value = declined + missing + accepted;
             worksheet.Cell(row, 5).Value = declined;
             worksheet.Cell(row, 6).Value = accepted;
-            worksheet.Cell(row, 7).Value = capped;
+            worksheet.Cell(row, 7).Value = missing;
 
             if (period == "month")
             {
@@ -262,7 +260,7 @@ public class ReportService : IReportService
             .ToArrayAsync();
 
         // The same two named users are left out of the detailed lists.
-        var event2days = historyEvents.Where(x =>
+        var listedEvents = historyEvents.Where(x =>
             x.Name != "Градиент Тест Тест" && x.Name != "Градиент Тест2 Тест2").ToList();
 
         var row = 1;
@@ -274,7 +272,7 @@ public class ReportService : IReportService
 
         row++;
 
-        foreach (var item in event2days)
+        foreach (var item in listedEvents)
         {
             // The sequence number comes from the sheet row, with the header in row 1, so the
             // numbering starts at 1.
@@ -363,8 +361,7 @@ public class ReportService : IReportService
                 // are expected, so 50 clean and 2 positive give 8.
                 if (worksheet.Cell(row, 6).IsEmpty() && name != "")
                 {
-                    var counter = (end - start).Days * 2;
-                    worksheet.Cell(row, 6).Value = counter - (both[0] + both[1]);
+                    worksheet.Cell(row, 6).Value = (end - start).Days * 2 - (both[0] + both[1]);
                 }
 
                 name = item.Name;
@@ -403,8 +400,7 @@ public class ReportService : IReportService
         // handled here.
         if (worksheet.Cell(row, 6).IsEmpty())
         {
-            var counter = (end - start).Days * 2;
-            worksheet.Cell(row, 6).Value = counter - (both[0] + both[1]);
+            worksheet.Cell(row, 6).Value = (end - start).Days * 2 - (both[0] + both[1]);
         }
     }
 }
